@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace app1synevia
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -409,12 +409,18 @@ namespace app1synevia
                 // 2. システム全体（HKEY_LOCAL_MACHINE）の設定も変更（管理者権限が必要）
                 string machinePath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\ControlPanel";
                 // Writing under HKEY_LOCAL_MACHINE needs administrator rights, and this process
-                // itself is not elevated by the code shown. If this throws, the catch below also
-                // skips the user-level restart that follows, though the HKCU value above is
-                // already written.
-                using (RegistryKey rkMachine = Registry.LocalMachine.OpenSubKey(machinePath, true) ?? Registry.LocalMachine.CreateSubKey(machinePath))
+                // itself is not elevated by the code shown. If this fails, the user is told, and
+                // the explorer restart below still runs for the HKCU value written above.
+                try
                 {
-                    rkMachine?.SetValue("PowerOptionShowHibernate", value, RegistryValueKind.DWord);
+                    using (RegistryKey rkMachine = Registry.LocalMachine.OpenSubKey(machinePath, true) ?? Registry.LocalMachine.CreateSubKey(machinePath))
+                    {
+                        rkMachine?.SetValue("PowerOptionShowHibernate", value, RegistryValueKind.DWord);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Dispatcher.Invoke(() => MessageBox.Show(this, "システム全体の設定を変更できませんでした（管理者権限が必要です）。\n" + ex.Message, Title, MessageBoxButton.OK, MessageBoxImage.Warning));
                 }
 
                 // スタートメニューに即座に反映させるため、エクスプローラーを再起動

@@ -464,6 +464,7 @@ namespace app1synevia
             }
 
             StartLoading();
+            string error = null;
             await Task.Run(() =>
             {
                 try
@@ -483,8 +484,8 @@ namespace app1synevia
                     // スタートメニューの検索結果などに即座に反映させるために関連プロセスを再起動
                     Process[] smProcesses = Process.GetProcessesByName("StartMenuExperienceHost");
                     // Killing StartMenuExperienceHost and SearchHost is meant to make the new
-                    // shortcut show up without signing out. Any failure here is swallowed along
-                    // with the shortcut creation.
+                    // shortcut show up without signing out. A failure here is reported like a
+                    // failed shortcut creation.
                     foreach (var p in smProcesses)
                     {
                         p.Kill();
@@ -496,11 +497,18 @@ namespace app1synevia
                         p.Kill();
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    error = ex.Message;
+                }
             });
             StopLoading();
-            // The fields are cleared whether or not the shortcut was created, since errors inside
-            // the task are swallowed.
+            // On failure the user is told and the fields are kept, so the entry can be corrected.
+            if (error != null)
+            {
+                MessageBox.Show(this, "スタートメニューに登録できませんでした。\n" + error, Title, MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             TxtFilePath.Text = string.Empty;
             TxtAppTitle.Text = string.Empty;
         }
@@ -539,6 +547,9 @@ namespace app1synevia
             if (process == null) return;
 
             process.WaitForExit();
+            // A title that is not a valid file name makes CreateShortcut or Save fail inside
+            // PowerShell, which then exits with a nonzero code.
+            if (process.ExitCode != 0) throw new InvalidOperationException($"PowerShell がショートカットを作成できませんでした (終了コード {process.ExitCode})。");
         }
 
         // PowerShell の単一引用符文字列用に引用符を二重化

@@ -293,12 +293,12 @@ namespace app1synevia
                     // A missing HideFileExt value is shown as hidden.
                     if (val != null && (int)val == 0)
                     {
-                        StatusText.Text = "現在の状態: 拡張子は【表示】されています";
+                        ExtensionStatusText.Text = "現在の状態: 拡張子は【表示】されています";
                         SetButtonActiveState(BtnExtensionEnable, BtnExtensionDisable);
                     }
                     else
                     {
-                        StatusText.Text = "現在の状態: 拡張子は【非表示】になっています";
+                        ExtensionStatusText.Text = "現在の状態: 拡張子は【非表示】になっています";
                         SetButtonActiveState(BtnExtensionDisable, BtnExtensionEnable);
                     }
                 }

@@ -482,11 +482,11 @@ namespace app1synevia
                     SHChangeNotify(SHCNE_ASSOCCHANGED, SHCNF_IDLIST, IntPtr.Zero, IntPtr.Zero);
 
                     // スタートメニューの検索結果などに即座に反映させるために関連プロセスを再起動
-                    Process[] smProcesses = Process.GetProcessesByName("StartMenuExperienceHost");
+                    Process[] startMenuProcesses = Process.GetProcessesByName("StartMenuExperienceHost");
                     // Killing StartMenuExperienceHost and SearchHost is meant to make the new
                     // shortcut show up without signing out. A failure here is reported like a
                     // failed shortcut creation.
-                    foreach (var p in smProcesses)
+                    foreach (var p in startMenuProcesses)
                     {
                         p.Kill();
                     }
